@@ -99,6 +99,8 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader.Tests
         public void ElementExtremesAreReadFromVersionTwoAndNaNOnVersionOne(int version)
         {
             QualityResultsFileReader reader = OpenFile(version);
+            Func<int, int, double>[] nodeReads = NodeExtremeReads(reader);
+            Func<int, int, double>[] linkReads = LinkExtremeReads(reader);
 
             for (int qualityType = 0; qualityType < QualityTypes; qualityType++)
             {
@@ -107,13 +109,13 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader.Tests
                     for (int node = 0; node < Nodes; node++)
                     {
                         Assert.Equal(Expected(version, Extreme(qualityType, node, field)),
-                            NodeExtremeReads(reader)[field](qualityType, node));
+                            nodeReads[field](qualityType, node));
                     }
 
                     for (int link = 0; link < Links; link++)
                     {
                         Assert.Equal(Expected(version, Extreme(qualityType, Nodes + link, field)),
-                            LinkExtremeReads(reader)[field](qualityType, link));
+                            linkReads[field](qualityType, link));
                     }
                 }
             }
