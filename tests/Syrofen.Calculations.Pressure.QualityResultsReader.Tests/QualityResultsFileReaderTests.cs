@@ -129,13 +129,14 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader.Tests
         public void NetworkRangesAreReadFromVersionTwoAndNaNOnVersionOne(int version)
         {
             QualityResultsFileReader reader = OpenFile(version);
+            Func<int, double>[] rangeReads = NetworkRangeReads(reader);
 
             for (int qualityType = 0; qualityType < QualityTypes; qualityType++)
             {
                 for (int field = 0; field < 4; field++)
                 {
                     Assert.Equal(Expected(version, NetworkRange(qualityType, field)),
-                        NetworkRangeReads(reader)[field](qualityType));
+                        rangeReads[field](qualityType));
                 }
             }
 
