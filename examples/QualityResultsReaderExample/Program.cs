@@ -23,16 +23,18 @@ namespace QualityResultsReaderExample
             QualityHeaderFileSection header = reader.HeaderSection;
             int nodeCount = header.GetNodeCount();
             int linkCount = header.GetLinkCount();
-            Console.WriteLine("File version: " + header.GetFileVersion());
+            int qualityTypesCount = header.GetQualityTypesCount();
+            int fileVersion = header.GetFileVersion();
+            Console.WriteLine("File version: " + fileVersion);
             Console.WriteLine("Nodes: " + nodeCount + ", links: " + linkCount + ", quality types: " +
-                header.GetQualityTypesCount() + ", report steps: " + reader.GetReportSteps());
+                qualityTypesCount + ", report steps: " + reader.GetReportSteps());
 
-            for (int qualityType = 0; qualityType < header.GetQualityTypesCount(); qualityType++)
+            for (int qualityType = 0; qualityType < qualityTypesCount; qualityType++)
             {
                 Console.WriteLine(header.GetQualityTypeString(qualityType) + ":");
                 PrintOverTime("Node", nodeCount, qualityType, reader.GetNodeConcentrationOverTime);
                 PrintOverTime("Link", linkCount, qualityType, reader.GetLinkConcentrationOverTime);
-                if (header.GetFileVersion() == 2)
+                if (fileVersion == 2)
                 {
                     PrintExtremes("Node", nodeCount, qualityType, reader.GetNodeMinConcentration,
                         reader.GetNodeTimeOfMinConcentration, reader.GetNodeMaxConcentration, reader.GetNodeTimeOfMaxConcentration);
