@@ -21,9 +21,8 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader.Tests
         [InlineData(2)]
         public void OpenAcceptsVersionOneAndTwo(int version)
         {
-            QualityResultsFileReader reader = new QualityResultsFileReader(WriteFile(version));
+            QualityResultsFileReader reader = OpenFile(version);
 
-            Assert.True(reader.Open());
             Assert.True(reader.IsValid);
             reader.Close();
         }
