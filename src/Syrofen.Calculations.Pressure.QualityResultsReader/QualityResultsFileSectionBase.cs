@@ -51,17 +51,19 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader
         protected string ReadCharString(long offset)
         {
             int size = ReadStringSize(offset);
-            return ReadCharString(offset, size);
+            return ReadCharString(offset + sizeof(int), size);
         }
 
         protected string ReadCharString(long offset, int size)
         {
+            Stream.Seek(offset, SeekOrigin.Begin);
             byte[] bytes = Reader.ReadBytes(size);
             return Encoding.ASCII.GetString(bytes);
         }
 
         protected string ReadFixedSizeCharString(long offset, int size)
         {
+            Stream.Seek(offset, SeekOrigin.Begin);
             byte[] bytes = Reader.ReadBytes(size);
             int termNullPosition = Math.Max(0, Math.Min(size, bytes.Length));
             for (int i = 0; i < termNullPosition; i++)
