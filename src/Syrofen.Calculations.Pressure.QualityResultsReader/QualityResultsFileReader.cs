@@ -136,6 +136,11 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader
                 return NaNDoubleArray(HeaderSection.GetNodeCount());
             }
 
+            if (reportStepIndex < 0 || reportStepIndex >= FooterSection.GetResultStepCount())
+            {
+                return NaNDoubleArray(HeaderSection.GetNodeCount());
+            }
+
             return QualityResultsSection.GetAllNodeConcentrations(speciesIndex, reportStepIndex);
         }
 
@@ -157,6 +162,11 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader
         public double[] GetConcentrationForAllLinks(int speciesIndex, int reportStepIndex)
         {
             if (speciesIndex < 0 || speciesIndex >= HeaderSection.GetQualityTypesCount())
+            {
+                return NaNDoubleArray(HeaderSection.GetLinkCount());
+            }
+
+            if (reportStepIndex < 0 || reportStepIndex >= FooterSection.GetResultStepCount())
             {
                 return NaNDoubleArray(HeaderSection.GetLinkCount());
             }

@@ -178,6 +178,8 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader.Tests
             {
                 Assert.Equal(double.NaN, reader.GetNodeConcentration(0, 0, step));
                 Assert.Equal(double.NaN, reader.GetLinkConcentration(0, 0, step));
+                Assert.Equal(NaNs(Nodes), reader.GetConcentrationForAllNodes(0, step));
+                Assert.Equal(NaNs(Links), reader.GetConcentrationForAllLinks(0, step));
             }
 
             reader.Close();
