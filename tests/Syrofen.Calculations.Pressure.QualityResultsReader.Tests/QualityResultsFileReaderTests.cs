@@ -197,6 +197,51 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader.Tests
             new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.None).Dispose();
         }
 
+        [Fact]
+        public void StringReadsStartAtTheGivenOffset()
+        {
+            byte[] bytes = { 2, 0, 0, 0, (byte)'a', (byte)'b', 0, 0, (byte)'c', (byte)'d' };
+            StringSection section = new StringSection(new BinaryReader(new MemoryStream(bytes)));
+
+            Assert.Equal("cd", section.CharString(8, 2));
+            Assert.Equal("ab", section.FixedSizeCharString(4, 4));
+            Assert.Equal("ab", section.CharString(0));
+        }
+
+        private class StringSection : FileSectionBase
+        {
+            public StringSection(BinaryReader reader) : base(0, reader)
+            {
+            }
+
+            public override long SectionSize
+            {
+                get
+                {
+                    return 0;
+                }
+            }
+
+            public override void InitializeSection()
+            {
+            }
+
+            public string CharString(long offset)
+            {
+                return ReadCharString(offset);
+            }
+
+            public string CharString(long offset, int size)
+            {
+                return ReadCharString(offset, size);
+            }
+
+            public string FixedSizeCharString(long offset, int size)
+            {
+                return ReadFixedSizeCharString(offset, size);
+            }
+        }
+
         private static void AssertConcentrations(int firstElement, int count, Func<int, int, int, double> readOne,
             Func<int, int, double[]> readOverTime, Func<int, int, double[]> readAllAtStep)
         {
