@@ -92,21 +92,21 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader
 
         private int Read7BitEncodedInt()
         {
-            byte num3;
-            int num = 0;
-            int num2 = 0;
+            byte currentByte;
+            int value = 0;
+            int shift = 0;
             do
             {
-                if (num2 == 35)
+                if (shift == 35)
                 {
                     throw new FormatException("Format_Bad7BitInt32");
                 }
-                num3 = Reader.ReadByte();
-                num |= (num3 & 0x7f) << num2;
-                num2 += 7;
+                currentByte = Reader.ReadByte();
+                value |= (currentByte & 0x7f) << shift;
+                shift += 7;
             }
-            while ((num3 & 0x80) != 0);
-            return num;
+            while ((currentByte & 0x80) != 0);
+            return value;
         }
 
         public abstract void InitializeSection();
