@@ -28,7 +28,6 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader
         {
             m_headerFileSection = new QualityHeaderFileSection(0, Reader);
             m_headerFileSection.InitializeSection();
-            long resultsOffset = m_headerFileSection.SectionEnd;
 
             int qualitySpeciesCount = m_headerFileSection.GetQualityTypesCount();
 
