@@ -53,7 +53,7 @@ namespace Syrofen.Calculations.Pressure.QualityResultsReader
 
         private void ReadFooterSection()
         {
-            Stream.Seek(-8, SeekOrigin.End);
+            Stream.Seek(-SectionSize, SeekOrigin.End);
             m_resultStepCount = Reader.ReadInt32();
             m_magicNumber = Reader.ReadInt32();
         }
